@@ -1,0 +1,5 @@
+public enum GoableObjects
+{
+    Bird,
+    Bomb,
+}

@@ -1,0 +1,6 @@
+public enum GameMode
+{
+    Classic = 0,
+
+    NoBombs = 1,
+}

@@ -1,0 +1,8 @@
+public enum GamePhase
+{
+    Play = 0,
+
+    Pause = 1,
+
+    GameOver = 2,
+}
