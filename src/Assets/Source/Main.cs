@@ -365,7 +365,7 @@ public class Main : MonoBehaviour
         _falls = 0;
         _wave = 1;
 
-        if (Common.GameMode == GameMode.Easy)
+        if (Common.GameMode == GameMode.Classic)
         {
             _timeToCrash = 3f;
             _waveDelay = 2.5f;
@@ -622,7 +622,7 @@ public class Main : MonoBehaviour
             Debug.Log(_wave);
             if (_gamePhase == GamePhase.Play)
             { 
-                yield return new WaitForSeconds(Math.Max(_waveDelay - (_wave / 10 * ((Common.GameMode == GameMode.Easy) ? 0.2f : 0.1f)), 0.5f));
+                yield return new WaitForSeconds(Math.Max(_waveDelay - (_wave / 10 * ((Common.GameMode == GameMode.Classic) ? 0.2f : 0.1f)), 0.5f));
             }
 
             _wave++;
@@ -686,7 +686,7 @@ public class Main : MonoBehaviour
         int bombQuantity;
         ArrayList arrayList = new ArrayList();
 
-        if (Common.GameMode == GameMode.Easy)
+        if (Common.GameMode == GameMode.Classic)
         {
             if (_wave < 5 || _wave == 7)
             {
