@@ -36,14 +36,14 @@ public static class Scenes
     }
 
     /// <summary>
-    /// The camera looks toward -z from (0, 4, 14); the glass is 6 in front of it, where the corner rays of
-    /// Main.Awake meet it; birds start from the background at z = 0.5.
+    /// The camera looks toward -z from (0, 9, 22); the glass is 6 in front of it, where the corner rays of
+    /// Main.Awake meet it; birds start from the background at z = 0.5, and their arcs stay in view.
     /// </summary>
     private static void BuildLevel()
     {
         BuildPrefabs();
         var camera = new GameObject("Main Camera") { tag = Constants.Tags.MainCamera };
-        camera.transform.position = new Vector3(0, 4, 14);
+        camera.transform.position = new Vector3(0, 9, 22);
         camera.transform.rotation = Quaternion.Euler(0, 180, 0);
         camera.AddComponent<Camera>();
 
@@ -51,8 +51,8 @@ public static class Scenes
         light.AddComponent<Light>();
 
         var glass = new GameObject("Screen") { tag = Constants.Tags.CrashScreen };
-        glass.transform.position = new Vector3(0, 4, 8);
-        glass.transform.localScale = new Vector3(12, 7, 0.2f);
+        glass.transform.position = new Vector3(0, 9, 16);
+        glass.transform.localScale = new Vector3(14, 9, 0.2f);
         glass.AddComponent<BoxCollider>().isTrigger = true;
         var userScreen = glass.AddComponent<UserScreen>();
         userScreen.GlassCrashPrefab = _glassCrash;
@@ -61,7 +61,7 @@ public static class Scenes
         new GameObject("background").transform.position = new Vector3(0, 0, 0.5f);
 
         var smashingGlass = new GameObject("SmashingGlass");
-        smashingGlass.transform.position = new Vector3(0, 4, -20);
+        smashingGlass.transform.position = new Vector3(0, 9, -20);
         smashingGlass.AddComponent<Animation>().clip = new AnimationClip { name = "Smash", length = 1 };
         smashingGlass.AddComponent<SmashingGlass>();
 

@@ -76,7 +76,7 @@ public abstract class GameTest
 
     protected static bool OnScreen(Vector2 point)
     {
-        return point.x > 0 && point.x < 800 && point.y > 80 && point.y < 400;
+        return point.x > 0 && point.x < 800 && point.y > 0 && point.y < 410;
     }
 
     /// <summary>Waits up to the given seconds, a frame at a time, until the condition holds.</summary>
@@ -90,13 +90,41 @@ public abstract class GameTest
         return condition();
     }
 
-    /// <summary>Clicks a bird in flight that is on screen, waiting for one up to the given seconds.</summary>
-    protected static Vector2 ClickABird(float seconds = 5)
+    /// <summary>
+    /// Where each object in flight with that tag will be 0, 1, 2 and 3 frames from now, seen over one more
+    /// frame: as a player aims ahead of a moving bird.
+    /// </summary>
+    protected static List<Vector2[]> Ahead(string tag)
     {
-        Assert.True(WaitFor(() => Flying("bird").Any(OnScreen), seconds), "no bird on screen");
-        var bird = Flying("bird").First(OnScreen);
+        var before = Flying(tag);
+        Player.Step();
+        return Flying(tag).Select((p, i) => Enumerable.Range(0, 4).Select(f => new Vector2(p.x + (p.x - before[i].x) * f, p.y + (p.y - before[i].y) * f)).ToArray()).ToList();
+    }
+
+    /// <summary>Clicks a bird in flight that is on screen, waiting for one up to the given seconds.</summary>
+    protected static void ClickABird(float seconds = 5)
+    {
+        Assert.True(WaitFor(() => Flying("bird").Count(OnScreen) > 0, seconds), "no bird on screen");
+        var bird = Ahead("bird").First(b => OnScreen(b[0]))[1];
         Player.Click(bird.x, bird.y);
-        return bird;
+    }
+
+    /// <summary>Plays on, clicking each bird on screen, until the condition holds or the seconds pass.</summary>
+    protected static bool ShootBirdsUntil(Func<bool> condition, float seconds)
+    {
+        var end = Time.time + seconds;
+        while (!condition() && Time.time < end)
+        {
+            if (Flying("bird").Any(OnScreen)) ClickABird();
+            else Player.Step();
+        }
+        return condition();
+    }
+
+    /// <summary>Puts a bomb at rest straight ahead of the camera, under the centre of the screen.</summary>
+    protected static void BombAhead()
+    {
+        GameObject.FindGameObjectsWithTag("bomb")[0].transform.position = new Vector3(0, 9, 3);
     }
 
     protected static int Count(string logLine)

@@ -57,6 +57,7 @@ namespace UnityEngine
             Log.Clear();
             Quit = false;
             Time.timeScale = 1;
+            Time.now = Time.fixedNow = Time.real = 0;
             Load(scene);
             Step();
         }
