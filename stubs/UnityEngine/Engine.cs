@@ -94,7 +94,6 @@ namespace UnityEngine
     {
         Began,
         Moved,
-        Stationary,
         Ended,
     }
 
