@@ -134,7 +134,7 @@ namespace UnityEngine
         /// <summary>Moves each non-kinematic body, then sends the messages for the overlaps that begin.</summary>
         internal static void Step(float dt)
         {
-            var bodies = Player.Scene.SelectMany(o => o.components).OfType<Rigidbody>().Where(b => !b.isKinematic).ToList();
+            var bodies = Player.Components<Rigidbody>().Where(b => !b.isKinematic).ToList();
             foreach (var body in bodies) body.Move(dt);
             var colliders = Colliders();
             var contacts = new HashSet<Tuple<Collider, Collider>>();
@@ -166,7 +166,7 @@ namespace UnityEngine
 
         private static List<Collider> Colliders()
         {
-            return Player.Scene.SelectMany(o => o.components).OfType<Collider>().ToList();
+            return Player.Components<Collider>();
         }
     }
 
@@ -179,7 +179,7 @@ namespace UnityEngine
         {
             get
             {
-                var cameras = Player.Scene.SelectMany(o => o.components).OfType<Camera>().ToList();
+                var cameras = Player.Components<Camera>();
                 return cameras.FirstOrDefault(c => c.tag == "MainCamera") ?? cameras.FirstOrDefault();
             }
         }

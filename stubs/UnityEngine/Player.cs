@@ -43,6 +43,12 @@ namespace UnityEngine
             get { return Objects.Where(o => !o.destroyed); }
         }
 
+        /// <summary>The components of that type on the objects in the scene.</summary>
+        internal static List<T> Components<T>()
+        {
+            return Scene.SelectMany(o => o.components).OfType<T>().ToList();
+        }
+
         public static void Register(string scene, Action build)
         {
             Scenes[scene] = build;
@@ -165,13 +171,13 @@ namespace UnityEngine
                 var repeated = i + 1 < calls.Count && calls[i + 1].Kind == "label" && calls[i].Kind == "label" && calls[i + 1].Text == calls[i].Text;
                 if (!repeated) text.AppendLine(string.Format("{0} \"{1}\" at {2}", calls[i].Kind, calls[i].Text, Show(calls[i].Rect)));
             }
-            foreach (var gui in Scene.SelectMany(o => o.components).OfType<GUITexture>().Where(g => g.enabled))
+            foreach (var gui in Components<GUITexture>().Where(g => g.enabled))
             {
                 var r = gui.ScreenRect;
                 text.AppendLine(string.Format("guitexture \"{0}\" at {1}", gui.gameObject.name, Show(new Rect(r.x, Screen.height - r.y - r.height, r.width, r.height))));
             }
             var camera = Camera.Main;
-            foreach (var body in Scene.SelectMany(o => o.components).OfType<Rigidbody>().Where(b => !b.isKinematic && camera != null))
+            foreach (var body in Components<Rigidbody>().Where(b => !b.isKinematic && camera != null))
             {
                 var p = camera.WorldToScreenPoint(body.transform.position);
                 text.AppendLine(string.Format("{0} at {1:0},{2:0}", body.tag, p.x, Screen.height - p.y));
@@ -226,7 +232,7 @@ namespace UnityEngine
 
         private static List<MonoBehaviour> Behaviours()
         {
-            return Scene.SelectMany(o => o.components).OfType<MonoBehaviour>().ToList();
+            return Components<MonoBehaviour>();
         }
 
         private static void Load(string scene)
