@@ -41,13 +41,13 @@ public class AdsManager : MonoBehaviour
                                           Screen.width, Screen.height,
                                           GifToPngPage);
 
-        var jampTap = new JampTap("YOUR_JUMPTAP_ANDROID_SPOT&site=YOUR_JUMPTAP_ANDROID_SITE",
+        var jumpTap = new JumpTap("YOUR_JUMPTAP_ANDROID_SPOT&site=YOUR_JUMPTAP_ANDROID_SITE",
                                   "YOUR_JUMPTAP_IOS_SPOT&site=YOUR_JUMPTAP_IOS_SITE",
                                   GifToPngPage);
 
         var myDas = new MyDas("YOUR_MYDAS_ANDROID_APID", "YOUR_MYDAS_IOS_APID", SystemInfo.deviceUniqueIdentifier, GifToPngPage);
 
-        AdsServers = new List<AdsServer> { myDas, innerActive, jampTap };
+        AdsServers = new List<AdsServer> { myDas, innerActive, jumpTap };
 
         foreach (var adsServer in AdsServers)
         {
@@ -289,9 +289,9 @@ public class InnerActive : AdsServer
     }
 }
 
-public class JampTap : AdsServer
+public class JumpTap : AdsServer
 {
-    public JampTap(string androidId, string iOSId, string gifToPngPage)
+    public JumpTap(string androidId, string iOSId, string gifToPngPage)
             : base("http://a.jumptap.com/a/ads?gateway-ip=10.21.4.34&pub=YOUR_JUMPTAP_PUBLISHER_ID&a=notallowed&spot={0}&ua={1}", androidId, iOSId, gifToPngPage)
     {
     }
