@@ -138,15 +138,15 @@ public class Menu : MonoBehaviour
             {
                 switch (prerenderPrefab.tag)
                 {
-                    case "bird":
+                    case Constants.Tags.Bird:
                         for (var birdIndex = 0; birdIndex < PrerenderBirdsQuantity; birdIndex += 1)
                         {
                             var temp = Instantiate(prerenderPrefab, new Vector3(0, -5, 0), Quaternion.identity);
                             DontDestroyOnLoad(temp);
                         }
                         break;
-                    case "bomb":
-                        var bombs = GameObject.FindGameObjectsWithTag("bomb");
+                    case Constants.Tags.Bomb:
+                        var bombs = GameObject.FindGameObjectsWithTag(Constants.Tags.Bomb);
                         for (var bombsIndex = bombs.Length; bombsIndex < PrerenderBombsQuantity; bombsIndex += 1)
                         {
                             var temp = Instantiate(prerenderPrefab, new Vector3(0, -5, 0), Quaternion.identity);
@@ -160,9 +160,9 @@ public class Menu : MonoBehaviour
         //Set GUITexture size
         GameObject.Find("Background").guiTexture.pixelInset = new Rect(-_halfScreenW, 0, Screen.width, Screen.width / 1.5f);
 
-        if (PlayerPrefs.HasKey("Sound"))
+        if (PlayerPrefs.HasKey(Constants.PlayerPrefs.Sound))
         {
-            Common.Sound = Convert.ToBoolean(PlayerPrefs.GetInt("Sound"));
+            Common.Sound = Convert.ToBoolean(PlayerPrefs.GetInt(Constants.PlayerPrefs.Sound));
         }
     }
 
@@ -211,7 +211,7 @@ public class Menu : MonoBehaviour
             Common.PlaySound(ClickSound);
             Common.GameMode = GameMode.Classic;                //Setup the game mode
             LoadingTexture.guiTexture.enabled = true;   //Show loading label
-            Application.LoadLevelAsync("Level");     //Open the "Level" scene
+            Application.LoadLevelAsync(Constants.Scenes.Level);     //Open the "Level" scene
         }
 
         //Handle the event of pressing the "No bomb" button
@@ -220,7 +220,7 @@ public class Menu : MonoBehaviour
             Common.PlaySound(ClickSound);
             Common.GameMode = GameMode.NoBombs;             //Setup the game mode
             LoadingTexture.guiTexture.enabled = true;   //Show loading label
-            Application.LoadLevel("Level");    //Open the "Level" scene
+            Application.LoadLevel(Constants.Scenes.Level);    //Open the "Level" scene
         }
 
         //Handle the "Sound" button
@@ -228,7 +228,7 @@ public class Menu : MonoBehaviour
         {
             if (GUI.Button(new Rect(_menuButtonLeft, _menuButtonTop, _menuButtonHeight, _menuButtonHeight), SoundButtonTexture))
             {
-                PlayerPrefs.SetInt("Sound", 0);
+                PlayerPrefs.SetInt(Constants.PlayerPrefs.Sound, 0);
                 Common.Sound = false;
             }
         }
@@ -236,7 +236,7 @@ public class Menu : MonoBehaviour
         {
             if (GUI.Button(new Rect(_menuButtonLeft, _menuButtonTop, _menuButtonHeight, _menuButtonHeight), NoSoundButtonTexture))
             {
-                PlayerPrefs.SetInt("Sound", 1);
+                PlayerPrefs.SetInt(Constants.PlayerPrefs.Sound, 1);
                 Common.Sound = true;
                 Common.PlaySound(ClickSound);
             }

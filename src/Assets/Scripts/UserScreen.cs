@@ -14,12 +14,12 @@ public class UserScreen : MonoBehaviour
     /// <param name="collision">Information about the collision.</param>
     private void OnCollisionEnter(Collision collision)
     {
-        if (collision.gameObject.tag != "bird") return;
+        if (collision.gameObject.tag != Constants.Tags.Bird) return;
 
         var position = collision.transform.position;
         position.z = transform.position.z;
         Instantiate(GlassCrashPrefab, position, Quaternion.identity);
-        var main = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Main>();
+        var main = GameObject.FindGameObjectWithTag(Constants.Tags.MainCamera).GetComponent<Main>();
         main.IncFalls();
         main.RunFeathers(collision.gameObject);
         main.KillTheBird(collision.gameObject);
@@ -32,12 +32,12 @@ public class UserScreen : MonoBehaviour
     /// <param name="collider">The other Collider involved in this collision.</param>
     private void OnTriggerEnter(Collider collider)
     {
-        if (collider.gameObject.tag != "bird") return;
+        if (collider.gameObject.tag != Constants.Tags.Bird) return;
 
         var position = collider.transform.position;
         position.z = transform.position.z;
         Instantiate(GlassCrashPrefab, position, Quaternion.identity);
-        var main = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Main>();
+        var main = GameObject.FindGameObjectWithTag(Constants.Tags.MainCamera).GetComponent<Main>();
         main.IncFalls();
         main.RunFeathers(collider.gameObject);
         main.KillTheBird(collider.gameObject);

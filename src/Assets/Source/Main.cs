@@ -299,7 +299,7 @@ public class Main : MonoBehaviour
     {
         Application.targetFrameRate = 30;
 
-        FlurryAgent.Instance.logEvent("New Game", new Dictionary<string, string>
+        FlurryAgent.Instance.logEvent(Constants.FlurryEvents.NewGame, new Dictionary<string, string>
         {
             { "mode", Common.GameMode.ToString() }
         });
@@ -338,7 +338,7 @@ public class Main : MonoBehaviour
 
         _gamePhase = GamePhase.Play;
 
-        _light = GameObject.FindGameObjectWithTag("light");
+        _light = GameObject.FindGameObjectWithTag(Constants.Tags.Light);
 
         var ray = camera.ScreenPointToRay(new Vector3(0, 0));
         var hits = Physics.RaycastAll(ray.origin, ray.direction, camera.far);
@@ -351,7 +351,7 @@ public class Main : MonoBehaviour
         _maxCrashY = hits[0].point.y;
 
         var background = GameObject.Find("background");
-        var o = GameObject.FindGameObjectWithTag("screen");
+        var o = GameObject.FindGameObjectWithTag(Constants.Tags.CrashScreen);
 
         var scale = o.transform.localScale;
         scale.y = _maxCrashY - _minCrashY;
@@ -388,13 +388,13 @@ public class Main : MonoBehaviour
         _birds = new List<GameObject>();
         _bombs = new List<GameObject>();
 
-        foreach (var bird in GameObject.FindGameObjectsWithTag("bird"))
+        foreach (var bird in GameObject.FindGameObjectsWithTag(Constants.Tags.Bird))
         {
             DontDestroyOnLoad(bird);
             _birds.Add(bird);
         }
 
-        foreach (var bomb in GameObject.FindGameObjectsWithTag("bomb"))
+        foreach (var bomb in GameObject.FindGameObjectsWithTag(Constants.Tags.Bomb))
         {
             DontDestroyOnLoad(bomb);
             _bombs.Add(bomb);
@@ -487,9 +487,9 @@ public class Main : MonoBehaviour
                 if (GUI.Button(new Rect(_pausedReplayLeft, _continueTop, _buttonH, _buttonH), ReplayButtonTexture))
                 {
                     Common.PlaySound(ClickSound);
-                    DestroyByTag("bomb");
-                    DestroyByTag("bird");
-                    Application.LoadLevel("Level");
+                    DestroyByTag(Constants.Tags.Bomb);
+                    DestroyByTag(Constants.Tags.Bird);
+                    Application.LoadLevel(Constants.Scenes.Level);
                 }
 
                 if (GUI.Button(new Rect(_menuButtonLeft, _menuButtonTop, _menuButtonHeight, _menuButtonHeight), MenuButtonTexture))
@@ -502,7 +502,7 @@ public class Main : MonoBehaviour
                 {
                     if (GUI.Button(new Rect(0, _menuButtonTop, _menuButtonHeight, _menuButtonHeight), SoundButtonTexture))
                     {
-                        PlayerPrefs.SetInt("Sound", 0);
+                        PlayerPrefs.SetInt(Constants.PlayerPrefs.Sound, 0);
                         Common.Sound = false;
                     }
                 }
@@ -510,7 +510,7 @@ public class Main : MonoBehaviour
                 {
                     if (GUI.Button(new Rect(0, _menuButtonTop, _menuButtonHeight, _menuButtonHeight), NoSoundButtonTexture))
                     {
-                        PlayerPrefs.SetInt("Sound", 1);
+                        PlayerPrefs.SetInt(Constants.PlayerPrefs.Sound, 1);
                         Common.Sound = true;
                         Common.PlaySound(ClickSound);
                     }
@@ -533,13 +533,13 @@ public class Main : MonoBehaviour
                             AdsManager.GetComponent<AdsManager>().Hide();
                         }
                         Common.PlaySound(ClickSound);
-                        Application.LoadLevel("Level");
+                        Application.LoadLevel(Constants.Scenes.Level);
                     }
 
                     if (GUI.Button(new Rect(_menuButtonLeft, _menuButtonTop, _menuButtonHeight, _menuButtonHeight), MenuButtonTexture))
                     {
                         Common.PlaySound(ClickSound);
-                        Application.LoadLevel("Menu");
+                        Application.LoadLevel(Constants.Scenes.Menu);
                     }
                 }
                 break;
@@ -553,15 +553,15 @@ public class Main : MonoBehaviour
 
     private void BackToMenu()
     {
-        DestroyByTag("bomb");
-        DestroyByTag("bird");
-        Application.LoadLevel("Menu");
+        DestroyByTag(Constants.Tags.Bomb);
+        DestroyByTag(Constants.Tags.Bird);
+        Application.LoadLevel(Constants.Scenes.Menu);
     }
 
     private void Continue()
     {
         _gamePhase = GamePhase.Play;
-        var light = GameObject.FindGameObjectWithTag("light");
+        var light = GameObject.FindGameObjectWithTag(Constants.Tags.Light);
         light.light.intensity = 0.5f;
         Time.timeScale = 1;
 
@@ -578,11 +578,11 @@ public class Main : MonoBehaviour
     private void Pause()
     {
         _gamePhase = GamePhase.Pause;
-        var light = GameObject.FindGameObjectWithTag("light");
+        var light = GameObject.FindGameObjectWithTag(Constants.Tags.Light);
         light.light.intensity = 0.15f;
         Time.timeScale = 0.0000001f;
 
-        FlurryAgent.Instance.logEvent("Paused");
+        FlurryAgent.Instance.logEvent(Constants.FlurryEvents.Paused);
         if (AdsManager != null)
         {
             AdsManager.GetComponent<AdsManager>().Show();
@@ -864,12 +864,12 @@ public class Main : MonoBehaviour
 
         if (hits.Count > 2)
         {
-            var existsBirds = hits.Any(raycastHit => raycastHit.collider.gameObject.tag == "bird");
+            var existsBirds = hits.Any(raycastHit => raycastHit.collider.gameObject.tag == Constants.Tags.Bird);
             if (existsBirds)
             {
                 for (var i = 0; i < hits.Count; i++)
                 {
-                    if (hits[i].collider.gameObject.tag == "bomb")
+                    if (hits[i].collider.gameObject.tag == Constants.Tags.Bomb)
                     {
                         hits.RemoveAt(i);
                         i--;
@@ -886,7 +886,7 @@ public class Main : MonoBehaviour
 
                 switch (raycastHit.collider.gameObject.tag)
                 {
-                    case "bomb":
+                    case Constants.Tags.Bomb:
                         _gamePhase = GamePhase.GameOver;
                         StartCoroutine(DestroyObjects());
 
@@ -898,7 +898,7 @@ public class Main : MonoBehaviour
 
                         break;
 
-                    case "bird":
+                    case Constants.Tags.Bird:
                         var raycastHit1 = hits[i];
                         var bird = raycastHit1.collider.gameObject;
 
@@ -963,17 +963,17 @@ public class Main : MonoBehaviour
     {
         switch (o.name.Replace("(Clone)", string.Empty))
         {
-            case "Bird":
+            case Constants.Birds.OrangeBird:
                 return new Color(1, 0.7254902f, 0.1372549f);
-            case "VioletBird":
+            case Constants.Birds.VioletBird:
                 return new Color(0.5764706f, 0f, 0.7882353f);
-            case "BlueBird":
+            case Constants.Birds.BlueBird:
                 return new Color(0.90588236f, 0.9490196f, 0.9764706f);
-            case "GreenBird":
+            case Constants.Birds.GreenBird:
                 return new Color(0.35686275f, 0.88235295f, 0.14901961f);
-            case "RedBird":
+            case Constants.Birds.RedBird:
                 return new Color(0.9411765f, 0.039215688f, 0);
-            case "YellowBird":
+            case Constants.Birds.YellowBird:
                 return new Color(0.9647059f, 0.8509804f, 0.4654378f);
             default:
                 return Color.white;
@@ -1023,10 +1023,10 @@ public class Main : MonoBehaviour
         {
             switch (tagString)
             {
-                case "bird":
+                case Constants.Tags.Bird:
                     KillTheBird(o);
                     break;
-                case "bomb":
+                case Constants.Tags.Bomb:
                     o.GetComponent<Bomb>().StopBomb();
                     break;
                 default:
@@ -1053,7 +1053,7 @@ public class Main : MonoBehaviour
     private void GameOver()
     {
         // Убираем все бомбы при окончании игры
-        var crashObjects = GameObject.FindGameObjectsWithTag("crash");
+        var crashObjects = GameObject.FindGameObjectsWithTag(Constants.Tags.GlassCrash);
         foreach (var co in crashObjects)
         {
             Destroy(co);
@@ -1061,7 +1061,7 @@ public class Main : MonoBehaviour
 
         SmashingGlass.GetComponent<SmashingGlass>().Animate();
 
-        PlayerPrefs.SetInt("CurrentScore", _score);
+        PlayerPrefs.SetInt(Constants.PlayerPrefs.CurrentScore, _score);
         PlayerPrefs.Save();
 
         iTween.MoveTo(GameOverObject, iTween.Hash("position", new Vector3(0.5f, 0.8f, 0),
@@ -1080,7 +1080,7 @@ public class Main : MonoBehaviour
             PlayerPrefs.Save();
         }
 
-        FlurryAgent.Instance.logEvent("Game Lost");
+        FlurryAgent.Instance.logEvent(Constants.FlurryEvents.GameLost);
 
         if (AdsManager != null)
         {
@@ -1094,8 +1094,8 @@ public class Main : MonoBehaviour
         yield return new WaitForFixedUpdate();
         yield return new WaitForEndOfFrame();
 
-        DestroyByTag("bomb");
-        DestroyByTag("bird");
+        DestroyByTag(Constants.Tags.Bomb);
+        DestroyByTag(Constants.Tags.Bird);
 
     }
 
