@@ -141,16 +141,14 @@ public class Menu : MonoBehaviour
                     case Constants.Tags.Bird:
                         for (var birdIndex = 0; birdIndex < PrerenderBirdsQuantity; birdIndex += 1)
                         {
-                            var temp = Instantiate(prerenderPrefab, new Vector3(0, -5, 0), Quaternion.identity);
-                            DontDestroyOnLoad(temp);
+                            DontDestroyOnLoad(Instantiate(prerenderPrefab, new Vector3(0, -5, 0), Quaternion.identity));
                         }
                         break;
                     case Constants.Tags.Bomb:
                         var bombs = GameObject.FindGameObjectsWithTag(Constants.Tags.Bomb);
                         for (var bombsIndex = bombs.Length; bombsIndex < PrerenderBombsQuantity; bombsIndex += 1)
                         {
-                            var temp = Instantiate(prerenderPrefab, new Vector3(0, -5, 0), Quaternion.identity);
-                            DontDestroyOnLoad(temp);
+                            DontDestroyOnLoad(Instantiate(prerenderPrefab, new Vector3(0, -5, 0), Quaternion.identity));
                         }
                         break;
                 }

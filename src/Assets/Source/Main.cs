@@ -351,15 +351,15 @@ public class Main : MonoBehaviour
         _maxCrashY = hits[0].point.y;
 
         var background = GameObject.Find("background");
-        var o = GameObject.FindGameObjectWithTag(Constants.Tags.CrashScreen);
+        var screen = GameObject.FindGameObjectWithTag(Constants.Tags.CrashScreen);
 
-        var scale = o.transform.localScale;
+        var scale = screen.transform.localScale;
         scale.y = _maxCrashY - _minCrashY;
         scale.x = 2 * _maxCrashX;
-        o.transform.localScale = scale;
+        screen.transform.localScale = scale;
 
-        _backgroundHalfWidth = (camera.transform.position.z - background.transform.position.z) * _maxCrashX / (camera.transform.position.z - o.transform.position.z);
-        _distanceToScreen = o.transform.position.z - background.transform.position.z;
+        _backgroundHalfWidth = (camera.transform.position.z - background.transform.position.z) * _maxCrashX / (camera.transform.position.z - screen.transform.position.z);
+        _distanceToScreen = screen.transform.position.z - background.transform.position.z;
 
         _lifes = 5;
         _falls = 0;
@@ -797,11 +797,11 @@ public class Main : MonoBehaviour
                                 Common.PlaySound(SliceSound);
                             }
 
-                            var count2 = Convert.ToInt32(Math.Ceiling(deltaPosition / 10d));
-                            for (var j = 1; j < count2; j++)
+                            var stepCount = Convert.ToInt32(Math.Ceiling(deltaPosition / 10d));
+                            for (var j = 1; j < stepCount; j++)
                             {
-                                var x = touch.position.x - j * touch.deltaPosition.x / count2;
-                                var y = touch.position.y - j * touch.deltaPosition.y / count2;
+                                var x = touch.position.x - j * touch.deltaPosition.x / stepCount;
+                                var y = touch.position.y - j * touch.deltaPosition.y / stepCount;
                                 CheckTheHit(new Vector3(x, y));
                             }
 
@@ -899,8 +899,7 @@ public class Main : MonoBehaviour
                         break;
 
                     case Constants.Tags.Bird:
-                        var raycastHit1 = hits[i];
-                        var bird = raycastHit1.collider.gameObject;
+                        var bird = raycastHit.collider.gameObject;
 
                         RunFeathers(bird);
 
@@ -950,12 +949,9 @@ public class Main : MonoBehaviour
         {
             Color featherColor = GetFeatherColor(obj);
 
-            GameObject featherPrefab = (GameObject)Instantiate(FeatherPrefab, obj.transform.position, Quaternion.identity);
+            GameObject feathers = (GameObject)Instantiate(FeatherPrefab, obj.transform.position, Quaternion.identity);
 
-            ParticleFeathers script = featherPrefab.GetComponent<ParticleFeathers>();
-
-
-            script.Go(featherColor);
+            feathers.GetComponent<ParticleFeathers>().Go(featherColor);
         }
     }
 

@@ -41,8 +41,8 @@ public static class Common
         PlaySound(sound, Vector3.zero);
     }
 
-    public static void PlaySound(AudioClip sound, Vector3 vector3)
+    public static void PlaySound(AudioClip sound, Vector3 position)
     {
-        if (Sound) AudioSource.PlayClipAtPoint(sound, vector3);
+        if (Sound) AudioSource.PlayClipAtPoint(sound, position);
     }
 }
